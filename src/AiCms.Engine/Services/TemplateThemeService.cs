@@ -1,5 +1,6 @@
 using System.Text.Json;
 using AiCms.Framework.Models;
+using AiCms.Templates.Models;
 using Microsoft.Extensions.Logging;
 
 namespace AiCms.Framework.Services;

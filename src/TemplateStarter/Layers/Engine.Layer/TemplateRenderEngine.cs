@@ -285,7 +285,7 @@ public class TemplateRenderEngine(
 
 		scribanContext.TemplateLoader = new CustomTemplateLoader(renderContext);
 
-		var template = Template.Parse(templateContent);
+		var template = Scriban.Template.Parse(templateContent);
 
 		if (template.HasErrors)
 		{

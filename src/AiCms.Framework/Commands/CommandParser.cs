@@ -1,0 +1,51 @@
+namespace AiCms.Framework.Commands;
+
+public static class CommandParser
+{
+    // Name, arguments, how many arguments it needs, description
+    private static readonly (string Name, string Arguments, int RequiredArguments, string Description)[] Commands =
+    [
+    ];
+
+    public static CommandOptions? Parse(string[] args)
+    {
+        if (args.Length == 0)
+        {
+            return null;
+        }
+
+        var command = Commands.FirstOrDefault(c => c.Name.Equals(args[0], StringComparison.OrdinalIgnoreCase));
+        if (command.Name == null)
+        {
+            return null;
+        }
+
+        var options = new CommandOptions { Command = command.Name };
+        for (var i = 1; i < args.Length; i++)
+        {
+            if (args[i].StartsWith("--") && i + 1 < args.Length)
+            {
+                options.Options[args[i][2..]] = args[++i];
+            }
+            else
+            {
+                options.Arguments.Add(args[i]);
+            }
+        }
+
+        return options.Arguments.Count < command.RequiredArguments ? null : options;
+    }
+
+    public static void ShowUsage()
+    {
+        Console.WriteLine("Usage: TemplateStarter <command> [arguments]");
+        Console.WriteLine("Run it from a folder that holds templates/.");
+        Console.WriteLine();
+        Console.WriteLine("Commands:");
+        foreach (var command in Commands)
+        {
+            Console.WriteLine($"  {command.Name} {command.Arguments}".TrimEnd());
+            Console.WriteLine($"      {command.Description}");
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AiCms.Framework.Models;
+
+public enum CategoryNodeType
+{
+    Page,
+    List,
+    Link
+}
