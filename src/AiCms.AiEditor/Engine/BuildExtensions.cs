@@ -61,6 +61,7 @@ public static class BuildExtensions
 
         return new TemplateRenderContent
         {
+            PageName = page.Name,
             ContentTemplate = page.TemplateContent ?? string.Empty,
             Data = mergedData,
             PageSeoMetadata = page.GetMetadata(),

@@ -5,6 +5,8 @@ public static class CommandParser
     // Name, arguments, how many arguments it needs, description
     private static readonly (string Name, string Arguments, int RequiredArguments, string Description)[] Commands =
     [
+        ("list", "", 0, "List the templates in templates/"),
+        ("render", "<templateId>", 1, "Render every page of a template to templates_outputs/<templateId>/"),
     ];
 
     public static CommandOptions? Parse(string[] args)

@@ -33,6 +33,8 @@ public static class ServiceCollectionExtensions
             client.BaseAddress = new Uri(configuration["AiCms:BaseUrl"]!));
 
         services.AddSingleton<CommandDispatcher>();
+        services.AddKeyedTransient<ICommandHandler, ListCommandHandler>("list");
+        services.AddKeyedTransient<ICommandHandler, RenderCommandHandler>("render");
 
         return services;
     }

@@ -1,0 +1,42 @@
+using AiCms.Framework.Services;
+using AiCms.ScribanService.Engine;
+
+namespace AiCms.Framework.Commands;
+
+// render <templateId>: every page of the template to templates_outputs/<templateId>/
+public class RenderCommandHandler(ITemplateThemeService themeService, ITemplateRenderEngine renderEngine) : ICommandHandler
+{
+    public async Task<int> HandleAsync(CommandOptions options)
+    {
+        var templateId = options.Arguments[0];
+        var template = await themeService.LoadTemplateAsync(templateId);
+        if (template == null)
+        {
+            Console.WriteLine($"Template '{templateId}' not found");
+            return 1;
+        }
+
+        var renderContext = template.BuildRenderContextFromTemplate();
+        var exitCode = 0;
+        foreach (var page in template.Pages.Values)
+        {
+            var result = await renderEngine.RenderContent(renderContext, page.BuildRenderContentFromPage());
+
+            // A failed page still gets the error page the engine built
+            await themeService.SaveRenderedPageAsync(templateId, page.GetOutputFileName(), result.RenderedHtml);
+            var outputPath = Path.Combine(themeService.GetOutputDirectory(templateId), page.GetOutputFileName());
+            if (result.Success)
+            {
+                Console.WriteLine($"Rendered {page.Name}: {outputPath}");
+            }
+            else
+            {
+                Console.WriteLine($"Failed {page.Name} in {result.ErrorDetails?.ComponentType} {result.ErrorDetails?.ComponentName}: {outputPath}");
+                Console.WriteLine(result.ErrorMessage);
+                exitCode = 1;
+            }
+        }
+
+        return exitCode;
+    }
+}
