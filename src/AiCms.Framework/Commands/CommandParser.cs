@@ -6,6 +6,7 @@ public static class CommandParser
     private static readonly (string Name, string Arguments, int RequiredArguments, string Description)[] Commands =
     [
         ("list", "", 0, "List the templates in templates/"),
+        ("validate", "<templateId>", 1, "Validate a template's data against its JSON schemas"),
         ("render", "<templateId>", 1, "Render every page of a template to templates_outputs/<templateId>/"),
     ];
 

@@ -1,10 +1,14 @@
 using AiCms.Framework.Services;
 using AiCms.ScribanService.Engine;
+using AiCms.Templates.Validation;
 
 namespace AiCms.Framework.Commands;
 
 // render <templateId>: every page of the template to templates_outputs/<templateId>/
-public class RenderCommandHandler(ITemplateThemeService themeService, ITemplateRenderEngine renderEngine) : ICommandHandler
+public class RenderCommandHandler(
+    ITemplateThemeService themeService,
+    ITemplateRenderEngine renderEngine,
+    ValidationService validationService) : ICommandHandler
 {
     public async Task<int> HandleAsync(CommandOptions options)
     {
@@ -13,6 +17,14 @@ public class RenderCommandHandler(ITemplateThemeService themeService, ITemplateR
         if (template == null)
         {
             Console.WriteLine($"Template '{templateId}' not found");
+            return 1;
+        }
+
+        // Data that breaks its schema is not rendered
+        var validation = await ValidateCommandHandler.ValidateAsync(validationService, template);
+        if (validation.Results.Any(result => !result.ShouldContinue(ValidationOptions.Default)))
+        {
+            Console.WriteLine(validation.GetSummary());
             return 1;
         }
 

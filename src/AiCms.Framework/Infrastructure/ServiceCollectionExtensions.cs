@@ -3,6 +3,7 @@ using AiCms.Framework.Services;
 using AiCms.ScribanService.Abstractions;
 using AiCms.ScribanService.Engine;
 using AiCms.ScribanService.Factories;
+using AiCms.Templates.Validation;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -29,11 +30,14 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<ITemplateThemeService, TemplateThemeService>();
         services.AddSingleton<ITemplateContextFactory, TemplateContextFactory>();
         services.AddSingleton<ITemplateRenderEngine, TemplateRenderEngine>();
+        services.AddSingleton<IDataValidator, JsonSchemaDataValidator>();
+        services.AddSingleton<ValidationService>();
         services.AddHttpClient<IAiCmsApiClient, AiCmsApiClient>(client =>
             client.BaseAddress = new Uri(configuration["AiCms:BaseUrl"]!));
 
         services.AddSingleton<CommandDispatcher>();
         services.AddKeyedTransient<ICommandHandler, ListCommandHandler>("list");
+        services.AddKeyedTransient<ICommandHandler, ValidateCommandHandler>("validate");
         services.AddKeyedTransient<ICommandHandler, RenderCommandHandler>("render");
 
         return services;
