@@ -8,6 +8,10 @@ public static class CommandParser
         ("list", "", 0, "List the templates in templates/"),
         ("validate", "<templateId>", 1, "Validate a template's data against its JSON schemas"),
         ("render", "<templateId>", 1, "Render every page of a template to templates_outputs/<templateId>/"),
+        ("publish", "<templateId>", 1, "Publish a template, its assets and its pages to the AiCms server"),
+        ("upload", "<file> [--dir <path>] [--description <text>] | <file> <file>...", 1, "Upload media files to the AiCms server"),
+        ("categories", "", 0, "Show the AiCms server's category tree"),
+        ("remote-list", "", 0, "List the templates on the AiCms server"),
     ];
 
     public static CommandOptions? Parse(string[] args)

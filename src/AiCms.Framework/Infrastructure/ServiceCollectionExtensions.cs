@@ -39,6 +39,10 @@ public static class ServiceCollectionExtensions
         services.AddKeyedTransient<ICommandHandler, ListCommandHandler>("list");
         services.AddKeyedTransient<ICommandHandler, ValidateCommandHandler>("validate");
         services.AddKeyedTransient<ICommandHandler, RenderCommandHandler>("render");
+        services.AddKeyedTransient<ICommandHandler, PublishCommandHandler>("publish");
+        services.AddKeyedTransient<ICommandHandler, UploadCommandHandler>("upload");
+        services.AddKeyedTransient<ICommandHandler, CategoriesCommandHandler>("categories");
+        services.AddKeyedTransient<ICommandHandler, RemoteListCommandHandler>("remote-list");
 
         return services;
     }
