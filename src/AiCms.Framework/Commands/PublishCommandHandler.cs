@@ -8,11 +8,9 @@ public class PublishCommandHandler(ITemplateThemeService themeService, IAiCmsApi
 {
     public async Task<int> HandleAsync(CommandOptions options)
     {
-        var templateId = options.Arguments[0];
-        var template = await themeService.LoadTemplateAsync(templateId);
+        var template = await TemplateCommand.LoadAsync(themeService, options);
         if (template == null)
         {
-            Console.WriteLine($"Template '{templateId}' not found");
             return 1;
         }
 
@@ -30,7 +28,7 @@ public class PublishCommandHandler(ITemplateThemeService themeService, IAiCmsApi
                              });
         Console.WriteLine($"Site template '{metadata.Name}': {siteTemplateId}");
 
-        var assetsDirectory = Path.Combine(themeService.GetTemplateDirectory(templateId), "assets");
+        var assetsDirectory = Path.Combine(themeService.GetTemplateDirectory(template.Id), "assets");
         if (Directory.Exists(assetsDirectory))
         {
             var assets = Directory.GetFiles(assetsDirectory, "*", SearchOption.AllDirectories).Order().ToList();

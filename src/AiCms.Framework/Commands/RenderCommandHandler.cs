@@ -12,11 +12,9 @@ public class RenderCommandHandler(
 {
     public async Task<int> HandleAsync(CommandOptions options)
     {
-        var templateId = options.Arguments[0];
-        var template = await themeService.LoadTemplateAsync(templateId);
+        var template = await TemplateCommand.LoadAsync(themeService, options);
         if (template == null)
         {
-            Console.WriteLine($"Template '{templateId}' not found");
             return 1;
         }
 
@@ -35,8 +33,8 @@ public class RenderCommandHandler(
             var result = await renderEngine.RenderContent(renderContext, page.BuildRenderContentFromPage());
 
             // A failed page still gets the error page the engine built
-            await themeService.SaveRenderedPageAsync(templateId, page.GetOutputFileName(), result.RenderedHtml);
-            var outputPath = Path.Combine(themeService.GetOutputDirectory(templateId), page.GetOutputFileName());
+            await themeService.SaveRenderedPageAsync(template.Id, page.GetOutputFileName(), result.RenderedHtml);
+            var outputPath = Path.Combine(themeService.GetOutputDirectory(template.Id), page.GetOutputFileName());
             if (result.Success)
             {
                 Console.WriteLine($"Rendered {page.Name}: {outputPath}");

@@ -9,11 +9,9 @@ public class ValidateCommandHandler(ITemplateThemeService themeService, Validati
 {
     public async Task<int> HandleAsync(CommandOptions options)
     {
-        var templateId = options.Arguments[0];
-        var template = await themeService.LoadTemplateAsync(templateId);
+        var template = await TemplateCommand.LoadAsync(themeService, options);
         if (template == null)
         {
-            Console.WriteLine($"Template '{templateId}' not found");
             return 1;
         }
 
