@@ -29,13 +29,12 @@ public class PublishCommandHandler(ITemplateThemeService themeService, IAiCmsApi
         Console.WriteLine($"Site template '{metadata.Name}': {siteTemplateId}");
 
         var assetsDirectory = Path.Combine(themeService.GetTemplateDirectory(template.Id), "assets");
-        if (Directory.Exists(assetsDirectory))
+        List<string> assets = Directory.Exists(assetsDirectory)
+            ? Directory.GetFiles(assetsDirectory, "*", SearchOption.AllDirectories).Order().ToList()
+            : [];
+        foreach (var media in assets.Count > 0 ? await apiClient.UploadMediaBatchAsync(assets) : [])
         {
-            var assets = Directory.GetFiles(assetsDirectory, "*", SearchOption.AllDirectories).Order().ToList();
-            foreach (var media in assets.Count > 0 ? await apiClient.UploadMediaBatchAsync(assets) : [])
-            {
-                Console.WriteLine($"Asset {media.FileName}: {media.Url}");
-            }
+            Console.WriteLine($"Asset {media.FileName}: {media.Url}");
         }
 
         // A page goes into the category whose slug is the page's name

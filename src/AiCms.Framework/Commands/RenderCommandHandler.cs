@@ -19,7 +19,7 @@ public class RenderCommandHandler(
         }
 
         // Data that breaks its schema is not rendered
-        var validation = await ValidateCommandHandler.ValidateAsync(validationService, template);
+        var validation = await TemplateCommand.ValidateAsync(validationService, template);
         if (validation.Results.Any(result => !result.ShouldContinue(ValidationOptions.Default)))
         {
             Console.WriteLine(validation.GetSummary());

@@ -1,5 +1,6 @@
 using AiCms.Framework.Services;
 using AiCms.Templates.Models;
+using AiCms.Templates.Validation;
 
 namespace AiCms.Framework.Commands;
 
@@ -16,5 +17,13 @@ internal static class TemplateCommand
         }
 
         return template;
+    }
+
+    // Pages, custom and layout components; the Navigation layout component is validated as navigation-settings
+    public static Task<AggregatedValidationResult> ValidateAsync(ValidationService validationService, Template template)
+    {
+        var componentNames = template.CustomComponents.Keys.Concat(template.LayoutComponents.Keys.Where(name =>
+            !name.Equals(nameof(TemplateLayoutComponentType.Navigation), StringComparison.OrdinalIgnoreCase)));
+        return validationService.ValidateTemplateAsync(template.Id, template.GetPageNames(), componentNames);
     }
 }

@@ -1,5 +1,4 @@
 using AiCms.Framework.Services;
-using AiCms.Templates.Models;
 using AiCms.Templates.Validation;
 
 namespace AiCms.Framework.Commands;
@@ -15,16 +14,8 @@ public class ValidateCommandHandler(ITemplateThemeService themeService, Validati
             return 1;
         }
 
-        var validation = await ValidateAsync(validationService, template);
+        var validation = await TemplateCommand.ValidateAsync(validationService, template);
         Console.WriteLine(validation.GetDetailedReport());
         return validation.IsAllValid ? 0 : 1;
-    }
-
-    // Pages, custom and layout components; the Navigation layout component is validated as navigation-settings
-    internal static Task<AggregatedValidationResult> ValidateAsync(ValidationService validationService, Template template)
-    {
-        var componentNames = template.CustomComponents.Keys.Concat(template.LayoutComponents.Keys.Where(name =>
-            !name.Equals(nameof(TemplateLayoutComponentType.Navigation), StringComparison.OrdinalIgnoreCase)));
-        return validationService.ValidateTemplateAsync(template.Id, template.GetPageNames(), componentNames);
     }
 }
