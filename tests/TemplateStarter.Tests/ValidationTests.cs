@@ -19,6 +19,21 @@ public class ValidationTests
     }
 
     [Fact]
+    public async Task SchemasThatShareAnIdAreEachCheckedAgainstTheirOwnData()
+    {
+        using var runner = new CommandRunner().WithExample();
+        const string id = "\"$id\": \"https://demo.example/page.schema.json\", ";
+        var indexSchema = runner.TemplateFile("pages/index.schema.json");
+        File.WriteAllText(indexSchema, File.ReadAllText(indexSchema).Insert(1, id));
+        File.WriteAllText(runner.TemplateFile("pages/about.schema.json"), "{ " + id + "\"required\": [ \"heading\" ] }");
+
+        var (exitCode, report) = await runner.RunAsync("validate", "demo");
+
+        Assert.Equal(0, exitCode);
+        Assert.Contains("Failed: 0", report);
+    }
+
+    [Fact]
     public async Task DataThatBreaksItsSchemaFailsValidateAndStopsRender()
     {
         using var runner = new CommandRunner().WithExample();

@@ -40,7 +40,8 @@ public class JsonSchemaDataValidator : IDataValidator
             return result;
         }
 
-        var schema = JsonSchema.FromText(await File.ReadAllTextAsync(result.SchemaFilePath));
+        // Each schema file is built in a registry of its own, so that two files with one $id don't clash
+        var schema = JsonSchema.FromText(await File.ReadAllTextAsync(result.SchemaFilePath), new BuildOptions { SchemaRegistry = new SchemaRegistry() });
         var data = File.Exists(result.DataFilePath) ? await File.ReadAllTextAsync(result.DataFilePath) : "{}";
         using var document = JsonDocument.Parse(data);
         var evaluation = schema.Evaluate(document.RootElement, new EvaluationOptions { OutputFormat = OutputFormat.List });
