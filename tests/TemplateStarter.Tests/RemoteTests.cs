@@ -39,11 +39,14 @@ public sealed class RemoteTests : IClassFixture<AiCmsServerFixture>, IDisposable
     {
         var (oneExitCode, one) = await _runner.RunAsync("upload", _runner.TemplateFile("assets/logo.svg"), "--dir", "images", "--description", "Logo");
         var (batchExitCode, batch) = await _runner.RunAsync("upload", _runner.TemplateFile("template.json"), _runner.TemplateFile("pages/index.sbn"));
+        var (partExitCode, part) = await _runner.RunAsync("upload", _runner.TemplateFile("template.json"), _runner.TemplateFile("nosuch.svg"));
 
         Assert.Equal(0, oneExitCode);
         Assert.Matches(@"logo.svg: http://127.0.0.1:\d+/media/\d+/logo.svg", one);
         Assert.Equal(0, batchExitCode);
         Assert.Matches(@"template.json: http://\S+/template.json\r?\nindex.sbn: http://\S+/index.sbn", batch);
+        Assert.Equal(1, partExitCode);
+        Assert.Contains("Warning: File not found", part);
     }
 
     [Fact]

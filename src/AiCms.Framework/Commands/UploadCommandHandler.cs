@@ -17,6 +17,7 @@ public class UploadCommandHandler(IAiCmsApiClient apiClient) : ICommandHandler
             Console.WriteLine($"{media.FileName}: {media.Url}");
         }
 
-        return 0;
+        // A file that was not found is skipped with a warning, and the command fails
+        return uploaded.Count == options.Arguments.Count ? 0 : 1;
     }
 }
