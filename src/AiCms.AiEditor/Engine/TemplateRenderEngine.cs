@@ -215,14 +215,14 @@ public class TemplateRenderEngine(
 	{
 		if (!renderContext.LayoutComponents.TryGetValue(componentType, out var component)) return new RenderResult { Success = true, Content = string.Empty };
 
-		var globalscope = new Dictionary<string, Dictionary<string, object?>>
+		var globalScope = new Dictionary<string, Dictionary<string, object?>>
 		{
 			{ "global:site", renderContext.SiteInfo }
 		};
 
 		var scribanContext = contextFactory.CreateContextFromDictionary(
 			component.Data,
-			globalscope,
+			globalScope,
 			renderContext.UrlGenerateContext);
 
 
@@ -240,16 +240,16 @@ public class TemplateRenderEngine(
 
 	private TemplateRenderEngineResult RenderPageMainArea(TemplateRenderContext renderContext, TemplateRenderContent renderContent)
 	{
-		var pageglobalscope = new Dictionary<string, Dictionary<string, object?>>
+		var pageGlobalScope = new Dictionary<string, Dictionary<string, object?>>
 		{
 			{ "site", renderContext.SiteInfo }
 		};
 
-		MergeCustomComponentDictionary(pageglobalscope, renderContext.CustomComponents.Values);
+		MergeCustomComponentDictionary(pageGlobalScope, renderContext.CustomComponents.Values);
 
 		var scribanContext = contextFactory.CreateContextFromDictionary(
 			renderContent.Data,
-			pageglobalscope,
+			pageGlobalScope,
 			renderContext.UrlGenerateContext);
 
 		var contextInfo = new RenderContextInfo
@@ -260,7 +260,7 @@ public class TemplateRenderEngine(
 		};
 
 		var mainAreaRenderResult = RenderTemplateContent(renderContent.ContentTemplate, renderContext, scribanContext, contextInfo);
-		var renderResult = new TemplateRenderEngineResult
+		return new TemplateRenderEngineResult
 		{
 			Success = mainAreaRenderResult.Success,
 			ErrorMessage = mainAreaRenderResult.ErrorMessage,
@@ -269,7 +269,6 @@ public class TemplateRenderEngine(
 				? (mainAreaRenderResult.Content ?? string.Empty)
 				: BuildErrorPage("Page Render Error", mainAreaRenderResult.ErrorMessage ?? "Unknown error", mainAreaRenderResult.ErrorDetails)
 		};
-		return renderResult;
 	}
 
 	private RenderResult RenderTemplateContent(
@@ -329,10 +328,10 @@ public class TemplateRenderEngine(
 		}
 		catch (Exception ex)
 		{
-			var errorDetails = ex.Message;
+			var exceptionMessage = ex.Message;
 			var scriptPosition = string.Empty;
 
-			var lineColumnMatch = Regex.Match(errorDetails, @"<input>\((\d+),(\d+)\)");
+			var lineColumnMatch = Regex.Match(exceptionMessage, @"<input>\((\d+),(\d+)\)");
 			if (lineColumnMatch.Success)
 			{
 				scriptPosition = $"Line {lineColumnMatch.Groups[1].Value}, Column {lineColumnMatch.Groups[2].Value}";
@@ -351,31 +350,31 @@ public class TemplateRenderEngine(
 				errorMessage += $"  {scriptPosition}{Environment.NewLine}";
 			}
 
-			errorMessage += $"  Error Message: {errorDetails}{Environment.NewLine}" +
+			errorMessage += $"  Error Message: {exceptionMessage}{Environment.NewLine}" +
 						   $"  Exception Type: {ex.GetType().Name}";
 
 			logger.LogError(ex, errorMessage);
 
-			var errorDetailsObj = new RenderErrorDetails
+			var errorDetails = new RenderErrorDetails
 			{
 				ComponentName = contextInfo.ComponentName,
 				ComponentType = contextInfo.ComponentType,
 				SourceFilePath = contextInfo.SourceFilePath,
-				ErrorMessage = errorDetails,
+				ErrorMessage = exceptionMessage,
 				ExceptionType = ex.GetType().Name,
 				StackTrace = ex.StackTrace
 			};
 
 			if (!string.IsNullOrEmpty(scriptPosition))
 			{
-				errorDetailsObj.ParseErrors.Add(scriptPosition);
+				errorDetails.ParseErrors.Add(scriptPosition);
 			}
 
 			return new RenderResult
 			{
 				Success = false,
-				ErrorMessage = errorDetails,
-				ErrorDetails = errorDetailsObj
+				ErrorMessage = exceptionMessage,
+				ErrorDetails = errorDetails
 			};
 		}
 	}
