@@ -33,9 +33,9 @@ public class CmsUrlHelper
         var id = String.Empty;
         if (path.IndexOf("#", StringComparison.Ordinal) >= 0)
         {
-            var ss = new List<string>(path.Split('#', StringSplitOptions.RemoveEmptyEntries));
-            path = ss[0];
-            id = ss.Count > 1 ? ss[1] : string.Empty;
+            var hashSegments = new List<string>(path.Split('#', StringSplitOptions.RemoveEmptyEntries));
+            path = hashSegments[0];
+            id = hashSegments.Count > 1 ? hashSegments[1] : string.Empty;
         }
 
         if (!path.EndsWith(".html") & ensureHtmlExtension)

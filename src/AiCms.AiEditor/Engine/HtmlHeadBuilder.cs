@@ -168,12 +168,12 @@ public class HtmlHeadBuilder : IHtmlHeadBuilder
     /// <summary>
     /// 添加頭部頂部內容到head
     /// </summary>
-    private void AppendHeaderTop(string externalCss)
+    private void AppendHeaderTop(string headerTop)
     {
-        if (!string.IsNullOrEmpty(externalCss))
+        if (!string.IsNullOrEmpty(headerTop))
         {
             _headBuilder.InnerHtml.AppendLine();
-            _headBuilder.InnerHtml.AppendHtml(externalCss);
+            _headBuilder.InnerHtml.AppendHtml(headerTop);
         }
     }
     

@@ -73,53 +73,53 @@ public class TemplateRenderContext
 
 	public class TemplateRenderContextBuilder
 	{
-		private readonly TemplateRenderContext _template;
+		private readonly TemplateRenderContext _renderContext;
 
 		internal TemplateRenderContextBuilder()
 		{
-			_template = new TemplateRenderContext();
+			_renderContext = new TemplateRenderContext();
 		}
 
 		public TemplateRenderContextBuilder WithLayoutSettings(LayoutSettings layoutSettings)
 		{
-			_template.LayoutSettings = layoutSettings;
+			_renderContext.LayoutSettings = layoutSettings;
 			return this;
 		}
 
 		public TemplateRenderContextBuilder WithHeadSettings(HeadSettings headSettings)
 		{
-			_template.HeadSettings = headSettings;
+			_renderContext.HeadSettings = headSettings;
 			return this;
 		}
 
 		public TemplateRenderContextBuilder WithCustomComponents(Dictionary<string, TemplateComponent> components)
 		{
-			_template.CustomComponents = components;
+			_renderContext.CustomComponents = components;
 			return this;
 		}
 
 		public TemplateRenderContextBuilder WithLayoutComponents(
 			Dictionary<TemplateLayoutComponentType, TemplateComponent> components)
 		{
-			_template.LayoutComponents = components;
+			_renderContext.LayoutComponents = components;
 			return this;
 		}
 
 		public TemplateRenderContextBuilder WithUrlGenerateContext(UrlGenerateContext urlGenerateContext)
 		{
-			_template.UrlGenerateContext = urlGenerateContext;
+			_renderContext.UrlGenerateContext = urlGenerateContext;
 			return this;
 		}
 
 		public TemplateRenderContextBuilder WithValidationState(TemplateValidationState validationState)
 		{
-			_template.ValidationState = validationState;
+			_renderContext.ValidationState = validationState;
 			return this;
 		}
 
 		public TemplateRenderContext Build()
 		{
-			return _template;
+			return _renderContext;
 		}
 	}
 }
