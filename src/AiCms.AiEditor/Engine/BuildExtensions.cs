@@ -48,14 +48,7 @@ public static class BuildExtensions
             foreach (var kv in component.Data)
             {
                 // 如果值是複合結構，保持原樣讓 TemplateContextFactory 處理
-                if (kv.Value is Dictionary<string, object> dict)
-                {
-                    mergedData[kv.Key] = dict;
-                }
-                else
-                {
-                    mergedData[kv.Key] = kv.Value;
-                }
+                mergedData[kv.Key] = kv.Value;
             }
         }
 
