@@ -41,6 +41,18 @@ public class RenderTests
     }
 
     [Fact]
+    public async Task UrlHelpersTakeAnEmptyPathAsTheHomePage()
+    {
+        using var runner = new CommandRunner().WithExample();
+        File.WriteAllText(runner.TemplateFile("pages/about.sbn"), "<a href=\"{{ url '' false }}\">a</a><a href=\"{{ url '?q=1' false }}\">b</a><a href=\"{{ url_page '#team' }}\">c</a>");
+
+        var (exitCode, _) = await runner.RunAsync("render", "demo");
+
+        Assert.Equal(0, exitCode);
+        Assert.Contains("<a href=\"/\">a</a><a href=\"/?q=1\">b</a><a href=\"/index.html#team\">c</a>", File.ReadAllText(runner.OutputFile("about.html")));
+    }
+
+    [Fact]
     public async Task UnknownTemplateFails()
     {
         using var runner = new CommandRunner().WithExample();

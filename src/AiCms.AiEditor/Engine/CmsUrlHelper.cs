@@ -26,21 +26,21 @@ public class CmsUrlHelper
             contentPath = contentPath.Substring(1);
         }
 
-        var segments = new List<string>(contentPath.Split('?', StringSplitOptions.RemoveEmptyEntries)) ;
+        var segments = new List<string>(contentPath.Split('?')) ;
         var path = segments[0];
         var query = segments.Count > 1 ? segments[1] : string.Empty;
 
         var id = String.Empty;
         if (path.IndexOf("#", StringComparison.Ordinal) >= 0)
         {
-            var hashSegments = new List<string>(path.Split('#', StringSplitOptions.RemoveEmptyEntries));
+            var hashSegments = new List<string>(path.Split('#'));
             path = hashSegments[0];
             id = hashSegments.Count > 1 ? hashSegments[1] : string.Empty;
         }
 
         if (!path.EndsWith(".html") & ensureHtmlExtension)
         {
-            if (path.EndsWith('/'))
+            if (path.Length == 0 || path.EndsWith('/'))
             {
                 path += "index.html";
             }
